@@ -1,0 +1,28 @@
+using System;
+using System.Diagnostics;
+
+namespace Quest.Shared.Processing
+{
+    /// <summary>
+    /// Arguments of a text status event
+    /// </summary>
+    [Serializable]
+    public class TextCallBackEventArgs : EventArgs
+    {
+        private readonly string m_text;
+
+        public TextCallBackEventArgs(string text)
+        {
+            m_text = text;
+        }
+
+        public string Text
+        {
+            [DebuggerStepThrough]
+            get
+            {
+                return m_text;
+            }
+        }
+    }
+}
