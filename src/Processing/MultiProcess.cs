@@ -331,9 +331,20 @@ namespace Quest.Shared.Processing
             public StepByStepPercentLimit(List<SingleProcess> processes) : base(processes)
             {
                 m_currentPercentLimit = 0;
-                // CurrentProcess is null until NextProcess is called, so this constructor throws
-                // NullReferenceException.
-                m_currentInterval = CurrentProcess.Factor;
+                // The first sub-job covers 0..Processes[0].Factor.
+                m_currentInterval = Processes[0].Factor;
+            }
+
+            public override bool NextProcess()
+            {
+                var result = base.NextProcess();
+                // A sub-job reached by NextProcess maps onto its own range, as one reached by a
+                // report does in Calculate.
+                if (result && CurrentProcess.Id > 0)
+                {
+                    SetCurrentRange();
+                }
+                return result;
             }
 
             public override int Calculate(InternalPercentCallBackEventArgs e)
@@ -346,13 +357,18 @@ namespace Quest.Shared.Processing
                 if (CurrentProcess.Id < e.Id)
                 {
                     SetCurrent(Processes[e.Id]);
-                    // Example with limits 30, 100: the second sub-job covers 30..100, so 50% maps
-                    // to 30 + 50*70/100 = 65.
-                    m_currentInterval = CurrentProcess.Factor - Processes[e.Id - 1].Factor;
-                    m_currentPercentLimit = Processes[e.Id - 1].Factor;
+                    SetCurrentRange();
                 }
 
                 return m_currentPercentLimit + (e.Percent*m_currentInterval)/100;
+            }
+
+            private void SetCurrentRange()
+            {
+                // Example with limits 30, 100: the second sub-job covers 30..100, so 50% maps
+                // to 30 + 50*70/100 = 65.
+                m_currentInterval = CurrentProcess.Factor - Processes[CurrentProcess.Id - 1].Factor;
+                m_currentPercentLimit = Processes[CurrentProcess.Id - 1].Factor;
             }
         }
 
