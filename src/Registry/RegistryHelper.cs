@@ -243,16 +243,15 @@ namespace Quest.Shared.Registry
         }
         private static string baseKey(string key)
         {
-            // IndexOf runs on the untrimmed string while Substring runs on the trimmed one. With
-            // leading spaces, both lengths are off by the number of spaces trimmed.
-            return key.Trim().Substring(0, key.IndexOf("\\", System.StringComparison.Ordinal));
+            // IndexOf and Substring both run on the trimmed key, so leading spaces are allowed.
+            return key.Trim().Substring(0, key.Trim().IndexOf("\\", System.StringComparison.Ordinal));
         }
 
         private static string subKey( string key )
         {
             // For "HKEY_CURRENT_USER\Software\A" the base is "HKEY_CURRENT_USER" and the subkey is
             // "Software\A".
-            string bKey = key.Trim().Substring(0, key.IndexOf("\\", System.StringComparison.Ordinal));
+            string bKey = baseKey(key);
             return key.Trim().Substring(bKey.Length + 1);
         }
 
