@@ -205,9 +205,13 @@ namespace Quest.Shared.Processing
 
         public void EndProcess()
         {
-            // With a dynamic border that has grown past 100, sending 100 does not raise the raw
-            // value, so nothing is reported.
-            SendPercentCallBack(DefaultRightBorder);
+            // The raw value is raised to the border itself, so the end reports 100 even after a
+            // dynamic border has grown past 100.
+            if (m_currentPercent < m_rightBorder)
+            {
+                m_currentPercent = m_rightBorder;
+                OnPercentChange();
+            }
         }
 
         /// <summary>
@@ -272,9 +276,12 @@ namespace Quest.Shared.Processing
         {
             // Further event raises, and IsAborted, block until Resume is called.
             m_suspendEvent.Reset();
-            // The timer polls for cancel at once and then every 100 ms. A second Suspend replaces
-            // the timer reference without disposing the first timer.
-            m_suspendTimer = new Timer(Timer_Tick, null, 0, DefaultRightBorder); 
+            // The timer polls for cancel at once and then every 100 ms. A second Suspend keeps the
+            // running timer, so Resume stops the only one.
+            if (m_suspendTimer == null)
+            {
+                m_suspendTimer = new Timer(Timer_Tick, null, 0, DefaultRightBorder); 
+            }
         }
 
         /// <summary>

@@ -141,14 +141,14 @@ namespace Quest.Shared.Processing
 
         private CallBackStrategy GetStrategy()
         {
-            // The status is set before validation, so an empty list leaves the status at
-            // Processing even though this throws.
-            m_status = MultiProcessStatuses.Processing;
-
             if (m_processes == null || m_processes.Count == 0)
             {
                 throw new ApplicationException("Initialize and add processes before use multi process");
             }
+
+            // The status is set after validation, so an empty list leaves the object open to
+            // AddProcess.
+            m_status = MultiProcessStatuses.Processing;
 
             switch (m_type)
             {
@@ -192,7 +192,9 @@ namespace Quest.Shared.Processing
                 return;
             }
 
-            int percent = m_strategy.Calculate(e);
+            // EndProcess may null the field on another thread, so it is read once.
+            var strategy = m_strategy;
+            int percent = strategy != null ? strategy.Calculate(e) : -1;
             if (percent < 0)
             {
                 return;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Quest.Shared.Reflection
 {
@@ -79,12 +80,10 @@ namespace Quest.Shared.Reflection
             if (type.IsGenericType)
             {
                 // The definition's FullName ends in a backtick and an arity, for example
-                // "System.Collections.Generic.List`1", and the backtick suffix is cut off here.
+                // "System.Collections.Generic.List`1", and each such suffix is cut out here. For a
+                // nested type the suffix can sit in the middle, and the nested name is kept.
                 string name = type.GetGenericTypeDefinition().FullName;
-                int cutIndex = name.IndexOf('`');
-                // For a nested generic type the backtick can sit in the middle of the name, and
-                // everything after it, including the nested name, is removed.
-                builder.Append(name.Remove(cutIndex, name.Length - cutIndex));
+                builder.Append(Regex.Replace(name, @"`\d+", string.Empty));
                 builder.Append("<");
                 var typeArguments = type.GetGenericArguments();
                 foreach (Type typeArgument in typeArguments)
@@ -121,9 +120,9 @@ namespace Quest.Shared.Reflection
             if (type.IsGenericType)
             {
                 // The simple name is used, so namespaces are left out here and in the arguments.
+                // A nested type of a generic class may declare no parameters and have no suffix.
                 string name = type.GetGenericTypeDefinition().Name;
-                int cutIndex = name.IndexOf('`');
-                builder.Append(name.Remove(cutIndex, name.Length - cutIndex));
+                builder.Append(Regex.Replace(name, @"`\d+", string.Empty));
                 builder.Append("<");
                 var typeArguments = type.GetGenericArguments();
                 foreach (Type typeArgument in typeArguments)

@@ -80,11 +80,12 @@ namespace Quest.Shared.Registry
                 // A key that holds no values at all is reported as a bad value name. A missing
                 // name in a non-empty key returns null instead of throwing.
                 if (openRegKey.ValueCount == 0)
+                {
+                    openRegKey.Close();
                     throw new ApplicationException("Wrong value name '" + valueName + "'");
+                }
                 else
                 {
-                    // The key is closed only on this path, so a key opened in the empty-values
-                    // branch above stays open.
                     object result = openRegKey.GetValue(valueName);
                     openRegKey.Close();
                     return result;
@@ -109,15 +110,18 @@ namespace Quest.Shared.Registry
 
             //Create SubKey if a key doesn't already exist.
             if (openKey == null && createKey == true) {
-                // The key returned by CreateSubKey is discarded, and the path is reopened below.
-                keyHive.CreateSubKey(subKey(key));
+                // The key returned by CreateSubKey is closed, and the path is reopened below.
+                keyHive.CreateSubKey(subKey(key)).Close();
                 keyHive.Close();
                 openKey = ConvertStringToRegistryKey(baseKey(key)).OpenSubKey(subKey(key), true);
             }
                 
 
-            // If the key is missing and createKey is false, openKey is null here and this call
-            // throws NullReferenceException.
+            // A key that is missing, with createKey false, is reported as a wrong key.
+            if (openKey == null)
+            {
+                throw new ApplicationException("Wrong registry key '" + key + "'");
+            }
             openKey.SetValue(valueName, value);
             openKey.Close();
         }
@@ -142,9 +146,9 @@ namespace Quest.Shared.Registry
         public static void CreateKey(string key)
         {
             RegistryKey keyHive = ConvertStringToRegistryKey(baseKey(key));
-            // The key returned by CreateSubKey is not closed, and creating a key that already
-            // exists does not throw.
-            keyHive.CreateSubKey(subKey(key));
+            // The key returned by CreateSubKey is closed, and creating a key that already exists
+            // does not throw.
+            keyHive.CreateSubKey(subKey(key)).Close();
         }
 
         /// <summary>

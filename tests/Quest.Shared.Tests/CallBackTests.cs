@@ -31,6 +31,8 @@ namespace Quest.Shared.Tests
             Assert.Equal(90, dynamic.CurrentPercent);
             dynamic.SendPercentCallBack(110);
             Assert.Equal(91, dynamic.CurrentPercent);
+            dynamic.EndProcess();
+            Assert.Equal(100, dynamic.CurrentPercent);
         }
 
         [Fact]
