@@ -17,6 +17,10 @@ namespace Quest.Shared.Processing
         /// </summary>
         public const int DefaultRightBorder = 100;
         public const int DefaultRightBorderIncrementStep = 10;
+        /// <summary>
+        /// Milliseconds between the cancel checks that run while the job is suspended.
+        /// </summary>
+        private const int SuspendTimerPeriod = 100;
         private ProcessCancelDelegate m_cancelMethod;
         /// <summary>
         /// Raw progress on the scale of 0..RightBorder.
@@ -280,7 +284,7 @@ namespace Quest.Shared.Processing
             // running timer, so Resume stops the only one.
             if (m_suspendTimer == null)
             {
-                m_suspendTimer = new Timer(Timer_Tick, null, 0, DefaultRightBorder); 
+                m_suspendTimer = new Timer(Timer_Tick, null, 0, SuspendTimerPeriod); 
             }
         }
 
