@@ -167,8 +167,8 @@ namespace Quest.Shared.Processing
         {
             private readonly int m_id = -1;
 
-            public InternalPercentCallBackEventArgs(int processId, int pCurrentPercent)
-                : base(pCurrentPercent)
+            public InternalPercentCallBackEventArgs(int processId, int percent)
+                : base(percent)
             {
                 m_id = processId;
             }

@@ -54,10 +54,10 @@ namespace Quest.Shared.Reflection
         {
             // GetProperty is a binding flag for invocation and has no effect on field lookup.
             // Static fields are not found.
-            var prop = obj.GetType().GetField(name, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
-            if (prop == null)
+            var field = obj.GetType().GetField(name, BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty);
+            if (field == null)
                 return null;
-            return prop.GetValue(obj);
+            return field.GetValue(obj);
         }
 
         public static string GetTypeFullCodeName(this Type type)
