@@ -109,7 +109,7 @@ namespace Quest.Shared.Registry
             RegistryKey openKey = ConvertStringToRegistryKey(baseKey(key)).OpenSubKey(subKey(key), true);
 
             //Create SubKey if a key doesn't already exist.
-            if (openKey == null && createKey == true) {
+            if (openKey == null && createKey) {
                 // The key returned by CreateSubKey is closed, and the path is reopened below.
                 keyHive.CreateSubKey(subKey(key)).Close();
                 keyHive.Close();
@@ -248,7 +248,7 @@ namespace Quest.Shared.Registry
         private static string baseKey(string key)
         {
             // IndexOf and Substring both run on the trimmed key, so leading spaces are allowed.
-            return key.Trim().Substring(0, key.Trim().IndexOf("\\", System.StringComparison.Ordinal));
+            return key.Trim().Substring(0, key.Trim().IndexOf("\\", StringComparison.Ordinal));
         }
 
         private static string subKey( string key )
